@@ -137,6 +137,7 @@ EXEC dbo.usp_审计_写操作日志
             var 列表 = new List<string>();
             foreach (var (键, 值) in ctx.ActionArguments)
             {
+                if (值 is CancellationToken) continue;   // 取消令牌不是实参，也无法序列化
                 var 片段 = 值 is null ? "null" : 打码值(JsonSerializer.Serialize(值));
                 if (片段.Length > 800) 片段 = 片段[..800] + "…";   // 单个大对象：只留前一段
                 列表.Add($"{键}={片段}");
