@@ -506,6 +506,7 @@ public sealed class Session(NpgsqlConnection pg)
 
     public static string Literal(object? v, string type) => v switch
     {
+        null when type.StartsWith("varchar") => "NULL",    // an untyped NULL (nvarchar) converts to any column type
         null => $"CAST(NULL AS {type})",
         bool b => b ? "TRUE" : "FALSE",
         string s => $"CAST({Translator.Lit(s)} AS {(type.StartsWith("varchar") || type == "text" ? "varchar" : type)})",
