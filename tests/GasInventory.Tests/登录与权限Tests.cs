@@ -97,7 +97,7 @@ public class 登录与权限Tests(应用 app)
         Assert.Equal(400, 日志["响应码"]);
         Assert.Equal(false, 日志["是否成功"]);
 
-        var 地址 = "/api/orders/dispatch/plans/" + (int.MaxValue - 7) + "/convert";
+        var 地址 = "/api/orders/dispatch/plans/" + Random.Shared.Next(1_000_000_000, int.MaxValue) + "/convert";
         Assert.Equal(409, (int)(await c.PostAsync(地址, null)).StatusCode);
         Assert.Equal("修改", Assert.Single(await app.查Async("SELECT 操作类型 FROM dbo.操作日志 WHERE 请求地址 = @u", ("@u", 地址)))["操作类型"]);
 
