@@ -8,62 +8,42 @@ CREATE PROCEDURE dbo.usp_配送_过账调拨
 AS
 BEGIN
     SET NOCOUNT ON;
-    DECLARE @出 int, @入 int, @日期 datetime2(0);
+    DECLARE @出 int, @入 int, @日期 datetime2(0), @仓 int, @对方 int, @向 int = -1;
     SELECT @出 = 调出仓库编号, @入 = 调入仓库编号, @日期 = 调拨日期
       FROM dbo.库存调拨单 WHERE 调拨单编号 = @调拨单编号;
 
-    UPDATE dbo.库存结存
-       SET 数量 = 数量 - (SELECT SUM(d.调拨数量) FROM dbo.库存调拨单明细 d
-                          WHERE d.调拨单编号 = @调拨单编号 AND d.商品编号 = 库存结存.商品编号
-                            AND d.批次编号 = 库存结存.批次编号 AND d.库存状态代码 = 库存结存.库存状态代码
-                            AND d.权属代码 = 库存结存.权属代码),
-           最后变动时间 = GETDATE()
-     WHERE 仓库编号 = @出
-       AND EXISTS (SELECT 1 FROM dbo.库存调拨单明细 d
-                    WHERE d.调拨单编号 = @调拨单编号 AND d.商品编号 = 库存结存.商品编号
-                      AND d.批次编号 = 库存结存.批次编号 AND d.库存状态代码 = 库存结存.库存状态代码
-                      AND d.权属代码 = 库存结存.权属代码);
-    INSERT INTO dbo.库存结存 (仓库编号, 商品编号, 批次编号, 库存状态代码, 权属代码, 数量, 成本单价, 成本金额, 最后变动时间)
-    SELECT @出, d.商品编号, d.批次编号, d.库存状态代码, d.权属代码, -SUM(d.调拨数量), MAX(d.成本单价), 0, GETDATE()
-      FROM dbo.库存调拨单明细 d
-     WHERE d.调拨单编号 = @调拨单编号
-       AND NOT EXISTS (SELECT 1 FROM dbo.库存结存 s
-                        WHERE s.仓库编号 = @出 AND s.商品编号 = d.商品编号 AND s.批次编号 = d.批次编号
-                          AND s.库存状态代码 = d.库存状态代码 AND s.权属代码 = d.权属代码)
-     GROUP BY d.商品编号, d.批次编号, d.库存状态代码, d.权属代码;
-
-    UPDATE dbo.库存结存
-       SET 数量 = 数量 + (SELECT SUM(d.调拨数量) FROM dbo.库存调拨单明细 d
-                          WHERE d.调拨单编号 = @调拨单编号 AND d.商品编号 = 库存结存.商品编号
-                            AND d.批次编号 = 库存结存.批次编号 AND d.库存状态代码 = 库存结存.库存状态代码
-                            AND d.权属代码 = 库存结存.权属代码),
-           最后变动时间 = GETDATE()
-     WHERE 仓库编号 = @入
-       AND EXISTS (SELECT 1 FROM dbo.库存调拨单明细 d
-                    WHERE d.调拨单编号 = @调拨单编号 AND d.商品编号 = 库存结存.商品编号
-                      AND d.批次编号 = 库存结存.批次编号 AND d.库存状态代码 = 库存结存.库存状态代码
-                      AND d.权属代码 = 库存结存.权属代码);
-    INSERT INTO dbo.库存结存 (仓库编号, 商品编号, 批次编号, 库存状态代码, 权属代码, 数量, 成本单价, 成本金额, 最后变动时间)
-    SELECT @入, d.商品编号, d.批次编号, d.库存状态代码, d.权属代码, SUM(d.调拨数量), MAX(d.成本单价), 0, GETDATE()
-      FROM dbo.库存调拨单明细 d
-     WHERE d.调拨单编号 = @调拨单编号
-       AND NOT EXISTS (SELECT 1 FROM dbo.库存结存 s
-                        WHERE s.仓库编号 = @入 AND s.商品编号 = d.商品编号 AND s.批次编号 = d.批次编号
-                          AND s.库存状态代码 = d.库存状态代码 AND s.权属代码 = d.权属代码)
-     GROUP BY d.商品编号, d.批次编号, d.库存状态代码, d.权属代码;
-
-    INSERT INTO dbo.库存流水 (发生时间, 业务日期, 业务类型代码, 单据类型代码, 单据编号, 单据行号, 仓库编号,
-                             商品编号, 批次编号, 库存状态代码, 权属代码, 数量, 方向, 成本单价, 成本金额,
-                             对方仓库编号, 经办人编号)
-    SELECT GETDATE(), @日期, N'调拨出库', N'库存调拨单', @调拨单编号, d.行号, @出,
-           d.商品编号, d.批次编号, d.库存状态代码, d.权属代码, d.调拨数量, -1, d.成本单价, d.调拨数量 * d.成本单价,
-           @入, @经办人编号
-      FROM dbo.库存调拨单明细 d WHERE d.调拨单编号 = @调拨单编号
-    UNION ALL
-    SELECT GETDATE(), @日期, N'调拨入库', N'库存调拨单', @调拨单编号, d.行号, @入,
-           d.商品编号, d.批次编号, d.库存状态代码, d.权属代码, d.调拨数量, 1, d.成本单价, d.调拨数量 * d.成本单价,
-           @出, @经办人编号
-      FROM dbo.库存调拨单明细 d WHERE d.调拨单编号 = @调拨单编号;
+    -- 先调出（方向 -1），再调入（方向 1）
+    WHILE @向 <= 1
+    BEGIN
+        SELECT @仓 = CASE WHEN @向 < 0 THEN @出 ELSE @入 END, @对方 = CASE WHEN @向 < 0 THEN @入 ELSE @出 END;
+        UPDATE dbo.库存结存
+           SET 数量 = 数量 + @向 * (SELECT SUM(d.调拨数量) FROM dbo.库存调拨单明细 d
+                                    WHERE d.调拨单编号 = @调拨单编号 AND d.商品编号 = 库存结存.商品编号
+                                      AND d.批次编号 = 库存结存.批次编号 AND d.库存状态代码 = 库存结存.库存状态代码
+                                      AND d.权属代码 = 库存结存.权属代码),
+               最后变动时间 = GETDATE()
+         WHERE 仓库编号 = @仓
+           AND EXISTS (SELECT 1 FROM dbo.库存调拨单明细 d
+                        WHERE d.调拨单编号 = @调拨单编号 AND d.商品编号 = 库存结存.商品编号
+                          AND d.批次编号 = 库存结存.批次编号 AND d.库存状态代码 = 库存结存.库存状态代码
+                          AND d.权属代码 = 库存结存.权属代码);
+        INSERT INTO dbo.库存结存 (仓库编号, 商品编号, 批次编号, 库存状态代码, 权属代码, 数量, 成本单价, 成本金额, 最后变动时间)
+        SELECT @仓, d.商品编号, d.批次编号, d.库存状态代码, d.权属代码, @向 * SUM(d.调拨数量), MAX(d.成本单价), 0, GETDATE()
+          FROM dbo.库存调拨单明细 d
+         WHERE d.调拨单编号 = @调拨单编号
+           AND NOT EXISTS (SELECT 1 FROM dbo.库存结存 s
+                            WHERE s.仓库编号 = @仓 AND s.商品编号 = d.商品编号 AND s.批次编号 = d.批次编号
+                              AND s.库存状态代码 = d.库存状态代码 AND s.权属代码 = d.权属代码)
+         GROUP BY d.商品编号, d.批次编号, d.库存状态代码, d.权属代码;
+        INSERT INTO dbo.库存流水 (发生时间, 业务日期, 业务类型代码, 单据类型代码, 单据编号, 单据行号, 仓库编号,
+                                 商品编号, 批次编号, 库存状态代码, 权属代码, 数量, 方向, 成本单价, 成本金额,
+                                 对方仓库编号, 经办人编号)
+        SELECT GETDATE(), @日期, CASE WHEN @向 < 0 THEN N'调拨出库' ELSE N'调拨入库' END, N'库存调拨单', @调拨单编号,
+               d.行号, @仓, d.商品编号, d.批次编号, d.库存状态代码, d.权属代码, d.调拨数量, @向, d.成本单价,
+               d.调拨数量 * d.成本单价, @对方, @经办人编号
+          FROM dbo.库存调拨单明细 d WHERE d.调拨单编号 = @调拨单编号;
+        SET @向 = @向 + 2;
+    END
 END
 GO
 
