@@ -42,6 +42,7 @@ public sealed class Session(NpgsqlConnection pg)
     int depth;
     ISink sink = null!;
     readonly List<string> temps = [];
+    readonly HashSet<string> savepoints = [];
 
     public const string Bootstrap = """
         CREATE SCHEMA IF NOT EXISTS tsql;
@@ -110,13 +111,14 @@ public sealed class Session(NpgsqlConnection pg)
     public void Commit()
     {
         if (TranCount == 0) throw new TSqlException("COMMIT TRANSACTION 请求没有对应的 BEGIN TRANSACTION。", 3902);
-        if (--TranCount == 0) Pg0("COMMIT");
+        if (--TranCount == 0) { Pg0("COMMIT"); savepoints.Clear(); }
     }
 
     public void Rollback()
     {
         if (TranCount == 0) throw new TSqlException("ROLLBACK TRANSACTION 请求没有对应的 BEGIN TRANSACTION。", 3903);
         TranCount = 0;
+        savepoints.Clear();
         Pg0("ROLLBACK", quiet: true);
     }
 
@@ -186,6 +188,8 @@ public sealed class Session(NpgsqlConnection pg)
             case "PRINT": break;
             case "BEGIN": Begin(); break;
             case "COMMIT": Commit(); break;
+            case "SAVE": Pg0("SAVEPOINT " + Translator.Ident(t[^1].Text)); savepoints.Add(t[^1].Text); break;
+            case "ROLLBACK" when savepoints.Contains(t[^1].Text): Pg0("ROLLBACK TO SAVEPOINT " + Translator.Ident(t[^1].Text)); break;
             case "ROLLBACK": Rollback(); break;
             case "CREATE" or "ALTER": Create(t, scope); break;
             default: throw new TSqlException($"不支持的语句：{t[0].Text}");

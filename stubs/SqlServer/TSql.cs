@@ -98,7 +98,7 @@ public sealed class Parser
     {
         "SELECT", "INSERT", "UPDATE", "DELETE", "WITH", "DECLARE", "SET", "IF", "ELSE", "WHILE", "BEGIN", "END",
         "EXEC", "EXECUTE", "RETURN", "THROW", "RAISERROR", "PRINT", "COMMIT", "ROLLBACK", "CREATE", "ALTER",
-        "DROP", "TRUNCATE", "BREAK", "CONTINUE",
+        "DROP", "TRUNCATE", "BREAK", "CONTINUE", "SAVE",
     };
 
     readonly List<Tok> t;
@@ -179,9 +179,10 @@ public sealed class Parser
                 r.AddRange(t.GetRange(i, t.Count - i)); i = t.Count; return new SimpleStmt(r);
             }
         }
-        if (kw is "BEGIN" or "COMMIT" or "ROLLBACK")
+        if (kw is "BEGIN" or "COMMIT" or "ROLLBACK" or "SAVE")
         {
             while (i < t.Count && (t[i].Is("TRAN") || t[i].Is("TRANSACTION") || t[i].Is("WORK"))) r.Add(t[i++]);
+            if (i < t.Count && (t[i].Kind == K.QIdent || (t[i].Kind == K.Word && !StmtKw.Contains(t[i].Text)))) r.Add(t[i++]);
             return new SimpleStmt(r);
         }
         if (kw is "BREAK" or "CONTINUE" or "RETURN" && (i >= t.Count || t[i].IsOp(";") || (t[i].Kind == K.Word && StmtKw.Contains(t[i].Text))))
