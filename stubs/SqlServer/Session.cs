@@ -289,7 +289,7 @@ public sealed class Session(NpgsqlConnection pg)
         if (output > 0)
         {
             int into = t.FindIndex(output, x => x.Is("INTO") || x.Is("VALUES") || x.Is("SELECT"));
-            var cols = t.GetRange(output + 1, into - output - 1).Where((x, k) => true).ToList();
+            var cols = t.GetRange(output + 1, into - output - 1);
             cols.RemoveAll(x => x.Is("INSERTED"));
             cols.RemoveAll(x => x.IsOp("."));
             int rest = t[into].Is("INTO") ? into + 2 : into;

@@ -13,7 +13,7 @@ namespace SqlServerStandIn;
 public sealed class TdsConnection(TcpClient client, string pgConnectionString)
 {
     const int PacketSize = 4096;
-    static readonly byte[] Collation = [0x09, 0x04, 0xD0, 0x00, 0x34];
+    public static readonly byte[] Collation = [0x09, 0x04, 0xD0, 0x00, 0x34];
     readonly Stream net = client.GetStream();
     long tranId;
 
@@ -133,13 +133,13 @@ public sealed class TdsConnection(TcpClient client, string pgConnectionString)
     {
         int ib = BinaryPrimitives.ReadUInt16LittleEndian(msg.AsSpan(68)), cch = BinaryPrimitives.ReadUInt16LittleEndian(msg.AsSpan(70));
         var db = cch > 0 ? Encoding.Unicode.GetString(msg, ib, cch * 2) : database;
-        w.EnvChange(1, W.BVarChar(db), W.BVarChar("master"));
+        w.EnvChange(1, TdsText.BVarChar(db), TdsText.BVarChar("master"));
         w.EnvChange(7, [5, .. Collation], [0]);
-        w.EnvChange(4, W.BVarChar(PacketSize.ToString(CultureInfo.InvariantCulture)), W.BVarChar(PacketSize.ToString(CultureInfo.InvariantCulture)));
+        w.EnvChange(4, TdsText.BVarChar(PacketSize.ToString(CultureInfo.InvariantCulture)), TdsText.BVarChar(PacketSize.ToString(CultureInfo.InvariantCulture)));
         var ack = new MemoryStream();
         ack.WriteByte(1);
         ack.Write([0x74, 0x00, 0x00, 0x04]);
-        ack.Write(W.BVarChar("Microsoft SQL Server"));
+        ack.Write(TdsText.BVarChar("Microsoft SQL Server"));
         ack.Write([16, 0, 0x0F, 0xA0]);
         w.Token(0xAD, ack.ToArray());
         w.Done(0xFD, 0, 0, 0);
@@ -309,7 +309,7 @@ public sealed class TdsConnection(TcpClient client, string pgConnectionString)
     }
 }
 
-static class W
+static class TdsText
 {
     public static byte[] BVarChar(string s) => [(byte)s.Length, .. Encoding.Unicode.GetBytes(s)];
 }
@@ -342,7 +342,7 @@ public sealed class TokenWriter : ISink
         var bw = new BinaryWriter(b);
         bw.Write(number); bw.Write(state); bw.Write(cls);
         bw.Write((ushort)text.Length); bw.Write(Encoding.Unicode.GetBytes(text));
-        bw.Write(W.BVarChar("standin")); bw.Write(W.BVarChar("")); bw.Write(1);
+        bw.Write(TdsText.BVarChar("standin")); bw.Write(TdsText.BVarChar("")); bw.Write(1);
         Token(0xAA, b.ToArray());
     }
 
@@ -362,10 +362,10 @@ public sealed class TokenWriter : ISink
                 case 0x6A: w.Write((byte)17); w.Write(k.Prec); w.Write(k.Scale); break;
                 case 0x2A: w.Write((byte)7); break;
                 case 0x28: break;
-                case 0xE7: w.Write((ushort)0xFFFF); w.Write([0x09, 0x04, 0xD0, 0x00, 0x34]); break;
+                case 0xE7: w.Write((ushort)0xFFFF); w.Write(TdsConnection.Collation); break;
                 case 0xA5: w.Write((ushort)0xFFFF); break;
             }
-            w.Write(W.BVarChar(c.Name.Length > 128 ? c.Name[..128] : c.Name));
+            w.Write(TdsText.BVarChar(c.Name.Length > 128 ? c.Name[..128] : c.Name));
         }
         foreach (var row in rows)
         {

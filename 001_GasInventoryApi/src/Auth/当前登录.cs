@@ -10,8 +10,11 @@ public class 当前登录
     public 当前登录(IHttpContextAccessor http)
     {
         var user = http.HttpContext?.User;
-        已登录 = user?.Identity?.IsAuthenticated == true
-                 && int.TryParse(user.FindFirstValue(员工编号声明), out var id) && (员工编号 = id) > 0;
+        if (user?.Identity?.IsAuthenticated == true && int.TryParse(user.FindFirstValue(员工编号声明), out var id) && id > 0)
+        {
+            已登录 = true;
+            员工编号 = id;
+        }
     }
 
     public bool 已登录 { get; }
