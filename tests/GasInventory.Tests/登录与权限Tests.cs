@@ -1,5 +1,15 @@
 using System.Net.Http.Json;
+using System.Security.Claims;
+using GasInventory.Api.Auth;
+using GasInventory.Infrastructure.Data;
 using GasInventory.Infrastructure.Persistence;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Controllers;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -104,5 +114,24 @@ public class 登录与权限Tests(应用 app)
         var 查询地址 = "/api/orders/dispatch?keyword=" + 备注;
         Assert.Equal(200, (int)(await c.GetAsync(查询地址)).StatusCode);
         Assert.Empty(await app.查Async("SELECT 1 FROM dbo.操作日志 WHERE 请求地址 = @u", ("@u", 查询地址)));
+    }
+
+    [Fact]
+    public async Task 审计参数中像密码的值打码()
+    {
+        using var s = app.Services.CreateScope();
+        var http = new DefaultHttpContext { RequestServices = s.ServiceProvider };
+        http.Request.Method = "POST";
+        http.Request.Path = "/api/orders/dispatch/" + 应用.码();
+        http.User = new ClaimsPrincipal(new ClaimsIdentity([new Claim(当前登录.员工编号声明, "1")], "test"));
+        var 访问器 = new HttpContextAccessor { HttpContext = http };
+        var 过滤器 = new 审计过滤器(s.ServiceProvider.GetRequiredService<数据服务>(), new 当前登录(访问器), 访问器, NullLogger<审计过滤器>.Instance);
+        var ac = new ActionContext(http, new RouteData(), new ControllerActionDescriptor { ControllerName = "Dispatch", ActionName = "改" });
+        var 实参 = new Dictionary<string, object?> { ["body"] = new { user = "u1", password = "secret1" } };
+        await 过滤器.OnActionExecutionAsync(new ActionExecutingContext(ac, [], 实参, null!),
+            () => Task.FromResult(new ActionExecutedContext(ac, [], null!) { Result = new OkResult() }));
+
+        var 参数 = (string)Assert.Single(await app.查Async("SELECT 请求参数 FROM dbo.操作日志 WHERE 请求地址 = @u", ("@u", http.Request.Path.Value)))["请求参数"]!;
+        Assert.Equal("body={\"user\":\"u1\",\"password\":\"***\"}", 参数);
     }
 }
