@@ -1,6 +1,5 @@
 -- 配送：计划 → 任务 → 装车 → 出车 → 回场（DispatchController 调用）。单据成对落库、原子过账。SQL Server T-SQL。
 -- 状态：配送任务.单据状态 0 待装车 / 1 已装车 / 2 已出车 / 3 已回场；配送计划.单据状态 0 待转任务 / 1 已转任务。
--- 销售订单.单据状态 1 = 已审核。
 
 -- 调拨单过账：调出仓库扣减、调入仓库增加（按 商品/批次/库存状态/权属 对应结存行，没有的新建），两边各记库存流水。
 CREATE PROCEDURE dbo.usp_配送_过账调拨
@@ -47,6 +46,15 @@ BEGIN
 END
 GO
 
+-- 待配送订单：已审核、尚未排入配送明细的销售订单，送达日 = 期望送达时间（没有则下单时间）。生成计划与计划转任务共用。
+CREATE VIEW dbo.vw_待配送订单 AS
+SELECT o.订单编号, o.客户编号, o.所属网点编号, o.收货地址编号, o.订单瓶数,
+       ISNULL(o.期望送达时间, o.下单时间) AS 送达时间
+  FROM dbo.销售订单 o
+ WHERE o.单据状态 = 1
+   AND NOT EXISTS (SELECT 1 FROM dbo.配送明细 d WHERE d.订单编号 = o.订单编号);
+GO
+
 -- 一、生成配送计划：网点、车辆、出车仓库须存在且有效；预估 = 该网点当日已审核、尚未排入配送明细的销售订单。
 CREATE PROCEDURE dbo.usp_配送_生成计划
     @网点编号 int, @车辆编号 int, @出车仓库编号 int, @计划日期 datetime2(0) = NULL,
@@ -68,11 +76,8 @@ BEGIN
 
     DECLARE @客户数 int, @瓶数 int;
     SELECT @客户数 = COUNT(DISTINCT o.客户编号), @瓶数 = ISNULL(SUM(o.订单瓶数), 0)
-      FROM dbo.销售订单 o
-     WHERE o.所属网点编号 = @网点编号 AND o.单据状态 = 1
-       AND ISNULL(o.期望送达时间, o.下单时间) >= @计划日期
-       AND ISNULL(o.期望送达时间, o.下单时间) < DATEADD(day, 1, @计划日期)
-       AND NOT EXISTS (SELECT 1 FROM dbo.配送明细 d WHERE d.订单编号 = o.订单编号);
+      FROM dbo.vw_待配送订单 o
+     WHERE o.所属网点编号 = @网点编号 AND o.送达时间 >= @计划日期 AND o.送达时间 < DATEADD(day, 1, @计划日期);
 
     BEGIN TRAN;
     DECLARE @前缀 nvarchar(20) = N'PS' + CONVERT(char(8), @计划日期, 112), @序号 int;
@@ -113,13 +118,10 @@ BEGIN
     INSERT INTO dbo.配送明细 (任务编号, 行号, 客户编号, 订单编号, 收货地址, 送达顺序, 计划瓶数, 配送状态)
     SELECT @任务编号, ROW_NUMBER() OVER (ORDER BY o.订单编号), o.客户编号, o.订单编号, ISNULL(a.地址, c.客户地址),
            ROW_NUMBER() OVER (ORDER BY o.订单编号), o.订单瓶数, N'待配送'
-      FROM dbo.销售订单 o
+      FROM dbo.vw_待配送订单 o
       LEFT JOIN dbo.客户 c ON c.客户编号 = o.客户编号
       LEFT JOIN dbo.客户收货地址 a ON a.地址编号 = o.收货地址编号
-     WHERE o.所属网点编号 = @网点 AND o.单据状态 = 1
-       AND ISNULL(o.期望送达时间, o.下单时间) >= @日期
-       AND ISNULL(o.期望送达时间, o.下单时间) < DATEADD(day, 1, @日期)
-       AND NOT EXISTS (SELECT 1 FROM dbo.配送明细 d WHERE d.订单编号 = o.订单编号);
+     WHERE o.所属网点编号 = @网点 AND o.送达时间 >= @日期 AND o.送达时间 < DATEADD(day, 1, @日期);
 
     UPDATE dbo.配送任务
        SET 计划客户数 = (SELECT COUNT(DISTINCT 客户编号) FROM dbo.配送明细 WHERE 任务编号 = @任务编号),
@@ -254,34 +256,32 @@ BEGIN
     BEGIN TRAN;
     DECLARE @日期串 nvarchar(8) = CONVERT(char(8), @回场日期, 112), @序号 int;
 
-    -- 实盘与车仓账面的差异 → 盘点单
-    IF (@生成差异盘点 IS NULL OR @生成差异盘点 <> 0) AND EXISTS (
-        SELECT 1 FROM dbo.回场实盘 r
-         WHERE r.任务编号 = @任务编号
-           AND r.实盘数量 <> ISNULL((SELECT SUM(s.数量) FROM dbo.库存结存 s
-                                     WHERE s.仓库编号 = @车仓 AND s.商品编号 = r.商品编号
-                                       AND s.批次编号 = r.批次编号 AND s.库存状态代码 = r.库存状态代码), 0))
+    -- 实盘与车仓账面的差异 → 盘点单（只比较一次，记在表变量里）
+    DECLARE @差异行 TABLE (商品编号 int, 批次编号 int, 库存状态代码 nvarchar(100), 权属代码 nvarchar(100),
+                           账面数量 int, 实盘数量 int, 成本单价 decimal(19,4));
+    IF @生成差异盘点 IS NULL OR @生成差异盘点 <> 0
+        INSERT INTO @差异行 (商品编号, 批次编号, 库存状态代码, 权属代码, 账面数量, 实盘数量, 成本单价)
+        SELECT r.商品编号, r.批次编号, r.库存状态代码, ISNULL(b.权属代码, N''), ISNULL(b.数量, 0), r.实盘数量,
+               ISNULL(b.成本单价, 0)
+          FROM dbo.回场实盘 r
+          LEFT JOIN (SELECT 商品编号, 批次编号, 库存状态代码, MAX(权属代码) AS 权属代码, SUM(数量) AS 数量,
+                            MAX(成本单价) AS 成本单价
+                       FROM dbo.库存结存 WHERE 仓库编号 = @车仓
+                      GROUP BY 商品编号, 批次编号, 库存状态代码) b
+            ON b.商品编号 = r.商品编号 AND b.批次编号 = r.批次编号 AND b.库存状态代码 = r.库存状态代码
+         WHERE r.任务编号 = @任务编号 AND r.实盘数量 <> ISNULL(b.数量, 0);
+    IF EXISTS (SELECT 1 FROM @差异行)
     BEGIN
-        SELECT @序号 = COUNT(1) + 1 FROM dbo.库存盘点单 WHERE 单据号码 LIKE N'PD' + @日期串 + N'%';
-        INSERT INTO dbo.库存盘点单 (单据号码, 仓库编号, 盘点日期, 盘点范围, 单据状态, 盘点人编号, 备注)
-        VALUES (N'PD' + @日期串 + RIGHT(N'000' + CAST(@序号 AS nvarchar(10)), 3), @车仓, @回场日期, N'回场实盘', 0,
-                @回场人编号, N'配送回场差异');
+        SELECT @差异 = SUM(实盘数量 - 账面数量), @序号 = COUNT(1) FROM @差异行;
+        INSERT INTO dbo.库存盘点单 (单据号码, 仓库编号, 盘点日期, 盘点范围, 单据状态, 盘点人编号, 差异行数, 差异数量, 备注)
+        SELECT N'PD' + @日期串 + RIGHT(N'000' + CAST(COUNT(1) + 1 AS nvarchar(10)), 3), @车仓, @回场日期, N'回场实盘', 0,
+               @回场人编号, @序号, @差异, N'配送回场差异'
+          FROM dbo.库存盘点单 WHERE 单据号码 LIKE N'PD' + @日期串 + N'%';
         SET @盘点单编号 = SCOPE_IDENTITY();
         INSERT INTO dbo.库存盘点单明细 (盘点单编号, 行号, 商品编号, 批次编号, 库存状态代码, 权属代码, 账面数量, 实盘数量, 成本单价)
-        SELECT @盘点单编号, ROW_NUMBER() OVER (ORDER BY r.商品编号, r.批次编号), r.商品编号, r.批次编号, r.库存状态代码,
-               ISNULL((SELECT MAX(s.权属代码) FROM dbo.库存结存 s WHERE s.仓库编号 = @车仓 AND s.商品编号 = r.商品编号
-                         AND s.批次编号 = r.批次编号 AND s.库存状态代码 = r.库存状态代码), N''),
-               ISNULL((SELECT SUM(s.数量) FROM dbo.库存结存 s WHERE s.仓库编号 = @车仓 AND s.商品编号 = r.商品编号
-                         AND s.批次编号 = r.批次编号 AND s.库存状态代码 = r.库存状态代码), 0),
-               r.实盘数量,
-               ISNULL((SELECT MAX(s.成本单价) FROM dbo.库存结存 s WHERE s.仓库编号 = @车仓 AND s.商品编号 = r.商品编号
-                         AND s.批次编号 = r.批次编号 AND s.库存状态代码 = r.库存状态代码), 0)
-          FROM dbo.回场实盘 r
-         WHERE r.任务编号 = @任务编号;
-        DELETE FROM dbo.库存盘点单明细 WHERE 盘点单编号 = @盘点单编号 AND 实盘数量 = 账面数量;
-        SELECT @差异 = ISNULL(SUM(实盘数量 - 账面数量), 0), @序号 = COUNT(1)
-          FROM dbo.库存盘点单明细 WHERE 盘点单编号 = @盘点单编号;
-        UPDATE dbo.库存盘点单 SET 差异行数 = @序号, 差异数量 = @差异 WHERE 盘点单编号 = @盘点单编号;
+        SELECT @盘点单编号, ROW_NUMBER() OVER (ORDER BY 商品编号, 批次编号), 商品编号, 批次编号, 库存状态代码, 权属代码,
+               账面数量, 实盘数量, 成本单价
+          FROM @差异行;
     END
 
     -- 车仓余货调回出车仓库

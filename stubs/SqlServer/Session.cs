@@ -232,7 +232,7 @@ public sealed class Session(NpgsqlConnection pg)
         () => rowCount.ToString(CultureInfo.InvariantCulture));
 
     bool Truth(List<Tok> cond, Dictionary<string, Var> scope)
-        => Scalar("SELECT CASE WHEN " + Tr(scope).Translate(cond) + " THEN 1 ELSE 0 END", scope) is int n && n == 1;
+        => Scalar("SELECT CASE WHEN " + Tr(scope).Translate(cond) + " THEN 1 ELSE 0 END") is int n && n == 1;
 
     object? Eval(List<Tok> e, Dictionary<string, Var> scope)
     {
@@ -240,10 +240,10 @@ public sealed class Session(NpgsqlConnection pg)
         if (e.Count == 1 && e[0].Kind == K.Str) return e[0].Text;
         if (e.Count == 1 && e[0].Is("NULL")) return null;
         if (e.Count == 1 && e[0].Kind == K.Num && int.TryParse(e[0].Text, out var n)) return n;
-        return Scalar("SELECT " + Tr(scope).Translate(e), scope);
+        return Scalar("SELECT " + Tr(scope).Translate(e));
     }
 
-    object? Scalar(string sql, Dictionary<string, Var> scope)
+    object? Scalar(string sql)
     {
         using var c = new NpgsqlCommand(sql, Pg);
         var r = c.ExecuteScalar();
