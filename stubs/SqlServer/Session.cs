@@ -47,6 +47,7 @@ public sealed class Session(NpgsqlConnection pg)
     public const string Bootstrap = """
         CREATE SCHEMA IF NOT EXISTS tsql;
         CREATE TABLE IF NOT EXISTS tsql.procs (name text PRIMARY KEY, source text NOT NULL);
+        CREATE TABLE IF NOT EXISTS tsql.names (name text PRIMARY KEY, spelled text NOT NULL);
         CREATE OR REPLACE FUNCTION tsql.getdate() RETURNS timestamp(3) LANGUAGE sql STABLE AS 'SELECT localtimestamp(3)';
         CREATE OR REPLACE FUNCTION tsql.db_name() RETURNS varchar LANGUAGE sql STABLE AS 'SELECT current_database()::varchar';
         CREATE OR REPLACE FUNCTION tsql.dateadd(p text, n numeric, d timestamp) RETURNS timestamp LANGUAGE sql IMMUTABLE STRICT
@@ -70,10 +71,21 @@ public sealed class Session(NpgsqlConnection pg)
         UPDATE pg_cast SET castcontext = 'a' WHERE castsource = 'integer'::regtype AND casttarget = 'boolean'::regtype;
         """;
 
-    /// <summary>Per connection: T-SQL names first, then PostgreSQL's; the machine's time zone.</summary>
+    /// <summary>Per connection: T-SQL names first, then PostgreSQL's; the machine's time zone; the spellings that scripts loaded.</summary>
     public void Prepare()
     {
-        using var c = new NpgsqlCommand($"SET search_path = public, tsql, pg_catalog; SET TimeZone = '{TimeZoneInfo.Local.Id}'", Pg);
+        using var c = new NpgsqlCommand($"SET search_path = public, tsql, pg_catalog; SET TimeZone = '{TimeZoneInfo.Local.Id}'; SELECT name, spelled FROM tsql.names", Pg);
+        using var r = c.ExecuteReader();
+        while (r.Read()) Translator.Spellings.TryAdd(r.GetString(0), r.GetString(1));
+    }
+
+    /// <summary>After loading scripts: keeps the spellings they declared for the server, another process.</summary>
+    public void KeepSpellings()
+    {
+        var kept = Translator.Spellings.ToArray();
+        using var c = new NpgsqlCommand("INSERT INTO tsql.names SELECT * FROM unnest(@n, @s) ON CONFLICT DO NOTHING", Pg);
+        c.Parameters.AddWithValue("n", kept.Select(x => x.Key).ToArray());
+        c.Parameters.AddWithValue("s", kept.Select(x => x.Value).ToArray());
         c.ExecuteNonQuery();
     }
 
@@ -302,17 +314,17 @@ public sealed class Session(NpgsqlConnection pg)
             }
         }
         else sql = tr.Translate(t);
-        Run(sql, t[0].U switch { "INSERT" => (byte)0xC3, "DELETE" => (byte)0xC4, "UPDATE" => (byte)0xC5, _ => (byte)0xC1 });
+        Run(sql, t[0].U switch { "INSERT" => (byte)0xC3, "DELETE" => (byte)0xC4, "UPDATE" => (byte)0xC5, _ => (byte)0xC1 }, tr);
     }
 
-    void Run(string sql, byte curCmd)
+    void Run(string sql, byte curCmd, Translator? tr = null)
     {
         using var c = new NpgsqlCommand(sql, Pg);
         using var r = c.ExecuteReader();
         if (r.FieldCount > 0)
         {
             var schema = r.GetColumnSchema();
-            var cols = schema.Select((s, i) => new Column(r.GetName(i) == "?column?" ? "" : r.GetName(i),
+            var cols = schema.Select((s, i) => new Column(r.GetName(i) == "?column?" ? "" : tr?.Spelled(r.GetName(i)) ?? r.GetName(i),
                 r.GetDataTypeName(i), s.NumericPrecision ?? 0, s.NumericScale ?? -1)).ToList();
             var rows = new List<object?[]>();
             while (r.Read())

@@ -1,5 +1,6 @@
 // Stand-in for SQL Server (test and development only): the T-SQL lexer, statement parser and the
 // translation of query statements to PostgreSQL. Only the T-SQL forms this project's code uses.
+using System.Collections.Concurrent;
 using System.Text;
 
 namespace SqlServerStandIn;
@@ -230,7 +231,23 @@ public sealed class Translator
     readonly Func<string> rowCount;
     public Translator(Func<Tok, string?> inline, Func<string> rowCount) { this.inline = inline; this.rowCount = rowCount; }
 
-    public static string Ident(string name) => "\"" + name.ToLowerInvariant().Replace("\"", "\"\"") + "\"";
+    /// <summary>Names are matched lower-cased, as SQL Server matches them without regard to case; each one's spelling
+    /// as T-SQL first wrote it (CREATE TABLE / VIEW load first), so that result columns are named as declared.</summary>
+    public static readonly ConcurrentDictionary<string, string> Spellings = new();
+    /// <summary>The spellings this statement wrote: an alias or a selected column is named as the query wrote it.</summary>
+    readonly Dictionary<string, string> written = [];
+
+    public static string Ident(string name) => "\"" + Lower(name).Replace("\"", "\"\"") + "\"";
+
+    static string Lower(string name)
+    {
+        var lower = name.ToLowerInvariant();
+        if (lower != name) Spellings.TryAdd(lower, name);
+        return lower;
+    }
+
+    /// <summary>A result column's name (PostgreSQL hands it back lower-cased) as T-SQL spells it.</summary>
+    public string Spelled(string name) => written.GetValueOrDefault(name) ?? Spellings.GetValueOrDefault(name) ?? name;
 
     /// <summary>T-SQL type (tokens) → PostgreSQL type.</summary>
     public static string MapType(List<Tok> ty)
@@ -292,7 +309,7 @@ public sealed class Translator
                 case K.Str: Emit(sb, Lit(x.Text)); continue;
                 case K.Num: Emit(sb, x.Text); continue;
                 case K.Hex: Emit(sb, $"'\\x{x.Text}'::bytea"); continue;
-                case K.QIdent: Emit(sb, Ident(x.Text)); continue;
+                case K.QIdent: written[Lower(x.Text)] = x.Text; Emit(sb, Ident(x.Text)); continue;
                 case K.Var:
                     var u = x.U;
                     if (u == "@@ROWCOUNT") { Emit(sb, rowCount()); continue; }
@@ -344,6 +361,7 @@ public sealed class Translator
             if (w == "DESC") { Emit(sb, "DESC NULLS LAST"); continue; }
             if (w == "ASC") { Emit(sb, "ASC NULLS FIRST"); continue; }
             if (w == "OUTPUT") throw new TSqlException("OUTPUT 子句只支持 INSERT … OUTPUT INSERTED.列 INTO @表变量");
+            written[Lower(x.Text)] = x.Text;
             Emit(sb, x.Text);
         }
         var last = limits.Pop();
