@@ -36,7 +36,7 @@ public class 报表Tests(应用 app)
         await 明细Async(期内, 1, 商品, 2, 75, 1);
         await app.插入Async("收款核销明细", new { 收款单编号 = 1, 应收单编号 = 期前, 行号 = 1, 核销金额 = 40 });
 
-        var j = await 取Async($"/api/reports/customer-statement?客户编号={客户}&from=2025-03-01&to=2025-03-31");
+        var j = await 取Async($"/api/reports/customer-statement?客户编号={客户}&from=2025-03-01&to=2025-03-10");
         Assert.Equal(1, (int)j["合计"]!["单数"]!);
         Assert.Equal(150m, (decimal)j["合计"]!["金额"]!);
         Assert.Equal(2, (int)j["合计"]!["销量"]!);
@@ -128,7 +128,7 @@ public class 报表Tests(应用 app)
         var 商品 = await 商品Async();
         foreach (var 状态 in new[] { 3, 0 })
         {
-            var 单 = await app.插入Async("库存盘点单", new { 单据号码 = "PD" + 应用.码(), 仓库编号 = 仓库, 盘点日期 = "2025-06-10", 单据状态 = 状态 });
+            var 单 = await app.插入Async("库存盘点单", new { 单据号码 = "PD" + 应用.码(), 仓库编号 = 仓库, 盘点日期 = "2025-06-30 15:00", 单据状态 = 状态 });
             await app.插入Async("库存盘点单明细", new { 盘点单编号 = 单, 行号 = 1, 商品编号 = 商品, 账面数量 = 10, 实盘数量 = 8, 成本单价 = 5 });
         }
 

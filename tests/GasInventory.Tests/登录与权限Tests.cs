@@ -44,6 +44,23 @@ public class 登录与权限Tests(应用 app)
         using var s = app.Services.CreateScope();
         var e = await s.ServiceProvider.GetRequiredService<GasInventoryDbContext>().员工.AsNoTracking().SingleAsync(x => x.员工编号 == id);
         Assert.True(e.锁定至 > DateTime.Now.AddMinutes(25));
+
+        // 锁定过期后重新计数：错一次不再锁，正确密码可登录
+        await app.查Async("UPDATE dbo.员工 SET 锁定至 = @t WHERE 员工编号 = @id", ("@t", DateTime.Now.AddMinutes(-1)), ("@id", id));
+        Assert.Equal(401, (int)(await c.PostAsJsonAsync("/api/auth/login", new { 工号, 密码 = "wrong" })).StatusCode);
+        Assert.Equal(200, (int)(await c.PostAsJsonAsync("/api/auth/login", new { 工号, 密码 = "123456" })).StatusCode);
+    }
+
+    [Fact]
+    public async Task 系统参数缺初始密码时不初始化密码()
+    {
+        await app.查Async("UPDATE dbo.系统参数 SET 参数名 = N'sys.初始密码.暂' WHERE 参数名 = N'sys.初始密码'");
+        try
+        {
+            var (id, _) = await app.员工Async();
+            Assert.Null(Assert.Single(await app.查Async("SELECT 密码哈希 FROM dbo.员工 WHERE 员工编号 = @id", ("@id", id)))["密码哈希"]);
+        }
+        finally { await app.查Async("UPDATE dbo.系统参数 SET 参数名 = N'sys.初始密码' WHERE 参数名 = N'sys.初始密码.暂'"); }
     }
 
     [Fact]

@@ -38,6 +38,7 @@ public class AuthController : ControllerBase
 
         if (!密码算法.校验(body.密码, e.密码盐, e.密码迭代次数, e.密码哈希))
         {
+            if (e.锁定至 != null) { e.失败登录次数 = 0; e.锁定至 = null; }   // 上次锁定已过期：重新计数
             e.失败登录次数++;
             if (e.失败登录次数 >= await _login.失败锁定次数Async(ct))
                 e.锁定至 = DateTime.Now.AddMinutes(await _login.锁定分钟Async(ct));

@@ -55,10 +55,10 @@ WHERE 客户编号 = @id AND 送货日期 >= @f AND 送货日期 < @t",
 
         var 期初 = await _data.查询SqlAsync(
             @"SELECT ISNULL(SUM(CASE WHEN 单据日期 <  @f THEN 未收金额 ELSE 0 END), 0) AS 期初应收,
-       ISNULL(SUM(CASE WHEN 单据日期 <= @t THEN 未收金额 ELSE 0 END), 0) AS 期末应收
+       ISNULL(SUM(CASE WHEN 单据日期 <  @t2 THEN 未收金额 ELSE 0 END), 0) AS 期末应收
 FROM dbo.vw_应收账龄
 WHERE 客户编号 = @id AND 单据日期 < @t2",
-            ct, ("@id", 客户编号), ("@f", 起), ("@t", 止), ("@t2", 止.AddDays(1)));
+            ct, ("@id", 客户编号), ("@f", 起), ("@t2", 止.AddDays(1)));
 
         var 末行 = 期初.FirstOrDefault();
         return Ok(new
@@ -232,9 +232,9 @@ FROM dbo.库存盘点单 h
 JOIN dbo.库存盘点单明细 d ON d.盘点单编号 = h.盘点单编号
 JOIN dbo.商品 p ON p.商品编号 = d.商品编号
 JOIN dbo.仓库 w ON w.仓库编号 = h.仓库编号
-WHERE h.单据状态 = 3 AND h.盘点日期 >= @from AND h.盘点日期 <= @to
+WHERE h.单据状态 = 3 AND h.盘点日期 >= @from AND h.盘点日期 < @to
 ORDER BY h.盘点日期, h.单据号码, d.行号",
-            ct, ("@from", 起), ("@to", 止));
+            ct, ("@from", 起), ("@to", 止.AddDays(1)));
 
         return Ok(new { 明细 });
     }
