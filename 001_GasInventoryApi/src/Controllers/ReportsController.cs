@@ -55,7 +55,7 @@ WHERE 客户编号 = @id AND 送货日期 >= @f AND 送货日期 < @t",
 
         var 期初 = await _data.查询SqlAsync(
             @"SELECT ISNULL(SUM(CASE WHEN 单据日期 <  @f THEN 未收金额 ELSE 0 END), 0) AS 期初应收,
-       ISNULL(SUM(CASE WHEN 单据日期 <  @t2 THEN 未收金额 ELSE 0 END), 0) AS 期末应收
+       ISNULL(SUM(未收金额), 0) AS 期末应收
 FROM dbo.vw_应收账龄
 WHERE 客户编号 = @id AND 单据日期 < @t2",
             ct, ("@id", 客户编号), ("@f", 起), ("@t2", 止.AddDays(1)));
