@@ -1,4 +1,4 @@
--- 表结构：元数据（Data/DbMetadata.cs）白名单中的每张表，另加 EF 实体与配送、日志所用的表。SQL Server T-SQL。
+-- 表结构：元数据（Data/元数据.cs）白名单中的每张表，另加 EF 实体与配送、日志所用的表。SQL Server T-SQL。
 
 CREATE TABLE dbo.公司 (
     公司编号 int IDENTITY(1,1) NOT NULL PRIMARY KEY,
