@@ -97,15 +97,15 @@ EXEC dbo.usp_审计_写操作日志
      @客户端 = N'Web', @客户端IP = @ip, @UserAgent = @ua,
      @日志编号 = @no OUTPUT;",
                 ctx.HttpContext.RequestAborted,     // 请求已取消就别硬写一条「取消」的记录，避免误导
-                ("@e", _me.员工编号), ("@m", (object)截断(模块, 40)), ("@f", (object)功能), ("@t", (object)操作类型),
-                ("@rc", (object?)(资源.Length == 0 ? null : 资源)),
-                ("@url", (object)截断(请求地址(req), 500)),
-                ("@args", (object?)脱敏参数(ctx)),
-                ("@code", (object)响应码), ("@ok", (object)是否成功),
-                ("@err", (object?)(已执行.Exception == null ? null : 截断(已执行.Exception.Message, 500))),
-                ("@ms", (object)(int)Math.Min(sw.ElapsedMilliseconds, int.MaxValue)),
-                ("@ip", (object)截断(客户端IP(), 64)),
-                ("@ua", (object)截断(req.Headers.UserAgent.ToString(), 400)));
+                ("@e", _me.员工编号), ("@m", 截断(模块, 40)), ("@f", 功能), ("@t", 操作类型),
+                ("@rc", 资源.Length == 0 ? null : 资源),
+                ("@url", 截断(请求地址(req), 500)),
+                ("@args", 脱敏参数(ctx)),
+                ("@code", 响应码), ("@ok", 是否成功),
+                ("@err", 已执行.Exception == null ? null : 截断(已执行.Exception.Message, 500)),
+                ("@ms", (int)Math.Min(sw.ElapsedMilliseconds, int.MaxValue)),
+                ("@ip", 截断(客户端IP(), 64)),
+                ("@ua", 截断(req.Headers.UserAgent.ToString(), 400)));
         }
         catch (Exception ex)
         {

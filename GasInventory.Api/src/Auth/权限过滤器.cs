@@ -34,14 +34,14 @@ public class 权限过滤器 : IAsyncActionFilter
             return;
         }
 
-        var asd = cad.MethodInfo.GetCustomAttributes(true);
-        var 资源 = asd.OfType<资源Attribute>().FirstOrDefault()?.对象名
+        var 特性 = cad.MethodInfo.GetCustomAttributes(true);
+        var 资源 = 特性.OfType<资源Attribute>().FirstOrDefault()?.对象名
             ?? cad.ControllerTypeInfo.GetCustomAttributes(typeof(资源Attribute), true).OfType<资源Attribute>().FirstOrDefault()?.对象名;
 
         if (资源 == null)
         {
             // 按值映射：从路由取上下文值 → 资源标识
-            var 按路由 = asd.OfType<资源按路由Attribute>().FirstOrDefault();
+            var 按路由 = 特性.OfType<资源按路由Attribute>().FirstOrDefault();
             if (按路由 != null)
                 资源 = 动态资源表.资源(按路由.映射, 路由值(ctx, 按路由.参数));
         }
@@ -58,9 +58,9 @@ public class 权限过滤器 : IAsyncActionFilter
             return;
         }
 
-        var 按路由权限 = asd.OfType<需要权限按路由Attribute>().FirstOrDefault();
+        var 按路由权限 = 特性.OfType<需要权限按路由Attribute>().FirstOrDefault();
         var 权限代码 = 按路由权限 != null ? 动态资源表.权限代码(按路由权限.映射, 路由值(ctx, 按路由权限.参数)) : null;
-        权限代码 ??= asd.OfType<需要权限Attribute>().FirstOrDefault()?.权限代码 ?? "VIEW";
+        权限代码 ??= 特性.OfType<需要权限Attribute>().FirstOrDefault()?.权限代码 ?? "VIEW";
 
         var ok = await _perm.有权限Async(_me.员工编号, 资源, 权限代码);
         if (!ok)

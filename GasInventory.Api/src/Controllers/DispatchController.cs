@@ -8,7 +8,7 @@ using Microsoft.Data.SqlClient;
 namespace GasInventory.Api.Controllers;
 
 /// <summary>
-/// §六.4.1(P5) 配送业务入口。单据成对落库与原子过账由 usp_配送_* 承担。
+/// §六.4.1 配送业务入口。单据成对落库与原子过账由 usp_配送_* 承担。
 /// 流程：计划 → 任务 → 装车(任务扣仓库+发车) → 出车 → 回场(任务入仓库+差异盘点)。
 /// </summary>
 [ApiController]

@@ -53,21 +53,21 @@ FROM dbo.送气单
 WHERE 客户编号 = @id AND 送货日期 >= @f AND 送货日期 < @t",
             ct, ("@id", 客户编号), ("@f", 起), ("@t", 止.AddDays(1)));
 
-        var 期初 = await _data.查询SqlAsync(
+        var 应收 = await _data.查询SqlAsync(
             @"SELECT ISNULL(SUM(CASE WHEN 单据日期 <  @f THEN 未收金额 ELSE 0 END), 0) AS 期初应收,
        ISNULL(SUM(未收金额), 0) AS 期末应收
 FROM dbo.vw_应收账龄
 WHERE 客户编号 = @id AND 单据日期 < @t2",
             ct, ("@id", 客户编号), ("@f", 起), ("@t2", 止.AddDays(1)));
 
-        var 末行 = 期初.FirstOrDefault();
+        var 应收行 = 应收.FirstOrDefault();
         return Ok(new
         {
             客户 = 客户.FirstOrDefault(),
             明细,
             合计 = 合计.FirstOrDefault(),
-            期初应收 = 末行?["期初应收"] ?? 0,
-            期末应收 = 末行?["期末应收"] ?? 0,
+            期初应收 = 应收行?["期初应收"] ?? 0,
+            期末应收 = 应收行?["期末应收"] ?? 0,
             起, 止,
         });
     }

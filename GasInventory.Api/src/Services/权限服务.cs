@@ -48,8 +48,7 @@ public class 权限服务
 
     public async Task<bool> 是超级管理员Async(int 员工编号)
     {
-        var 岗位集合列表 = await 岗位集合Async(员工编号);
-        var ids = 岗位集合列表;
+        var ids = await 岗位集合Async(员工编号);
         if (ids.Count == 0)
         {
             return false;

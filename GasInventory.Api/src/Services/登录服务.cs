@@ -35,7 +35,7 @@ public class 登录服务
         => string.Equals(密码, await 参数Async(设计.参数名.初始密码, ct), StringComparison.Ordinal);
 
     /// <summary>把明文密码转成哈希写入 员工（设计 §15.2）</summary>
-    public static void 设密码(员工 e, string 密码, int 迭代次数 = 100000)
+    public static void 设密码(员工 e, string 密码, int 迭代次数 = 密码算法.默认迭代)
     {
         var 盐 = 密码算法.新盐();
         e.密码盐 = 盐;
@@ -59,10 +59,10 @@ public class 登录服务
         foreach (var x in 待处理)
         {
             var 盐 = 密码算法.新盐();
-            var 哈希 = 密码算法.派生(初始, 盐, 100000);
+            var 哈希 = 密码算法.派生(初始, 盐, 密码算法.默认迭代);
             await _db.Database.ExecuteSqlInterpolatedAsync($@"
                 UPDATE dbo.员工 SET 密码哈希 = {哈希}, 密码盐 = {盐},
-                       密码迭代次数 = {100000},
+                       密码迭代次数 = {密码算法.默认迭代},
                        初始密码是否已改 = CAST(0 AS bit), 失败登录次数 = 0
                 WHERE 员工编号 = {x.员工编号} AND 密码哈希 IS NULL", ct);
         }

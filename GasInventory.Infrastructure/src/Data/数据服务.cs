@@ -236,7 +236,7 @@ SELECT id FROM @out;";
             if (!m.有列(k)) continue;
             if (排除主键 && k == m.主键) continue;
             cols.Add(k);
-            ps.Add(new SqlParameter("@" + San(k), 转换值(m.取列(k), v) ?? (object)DBNull.Value));
+            ps.Add(new SqlParameter("@" + San(k), 转换值(m.取列(k), v) ?? DBNull.Value));
         }
         return (cols, ps);
     }
